@@ -528,9 +528,9 @@ public class zClassDatabase
         return (OdbcTransaction)_GenericDatabaseConnection.BeginTransaction();
     }
 
-    public OdbcTransaction zBeginTransactionOleDb()
+    public OleDbTransaction zBeginTransactionOleDb()
     {
-        return (OdbcTransaction)_GenericDatabaseConnection.BeginTransaction();
+        return (OleDbTransaction)_GenericDatabaseConnection.BeginTransaction();
     }
 
     public void zCommitTransaction(SqlTransaction oTransaction)

@@ -1,0 +1,33 @@
+using System;
+using System.Diagnostics;
+using Xunit;
+
+// J14-J15: zClassCommon
+public class zClassCommonTests
+{
+    [Fact]
+    public void zDecimalSeparator_IsTheInvariantOne()
+    {
+        Assert.Equal(".", zClassCommon.zDecimalSeparator());
+    }
+
+    [Fact]
+    public void zDoEventsAndTimeWait_WaitAtLeastTheTimeAsked()
+    {
+        Stopwatch oWatch = Stopwatch.StartNew();
+        zClassCommon.zDoEvents(20, true);
+        Assert.True(oWatch.ElapsedMilliseconds >= 20);
+
+        oWatch.Restart();
+        zClassCommon.zDoEventsN(3, 10);
+        Assert.True(oWatch.ElapsedMilliseconds >= 30);
+
+        oWatch.Restart();
+        zClassCommon.zDoEventsThreadN(2, 10);
+        Assert.True(oWatch.ElapsedMilliseconds >= 20);
+
+        oWatch.Restart();
+        zClassCommon.zTimeWait(0.05);
+        Assert.True(oWatch.ElapsedMilliseconds >= 50);
+    }
+}
