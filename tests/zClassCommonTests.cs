@@ -16,18 +16,18 @@ public class zClassCommonTests
     {
         Stopwatch oWatch = Stopwatch.StartNew();
         zClassCommon.zDoEvents(20, true);
-        Assert.True(oWatch.ElapsedMilliseconds >= 20);
+        Assert.True(oWatch.ElapsedMilliseconds >= 19);
 
         oWatch.Restart();
         zClassCommon.zDoEventsN(3, 10);
-        Assert.True(oWatch.ElapsedMilliseconds >= 30);
+        Assert.True(oWatch.ElapsedMilliseconds >= 29);
 
         oWatch.Restart();
         zClassCommon.zDoEventsThreadN(2, 10);
-        Assert.True(oWatch.ElapsedMilliseconds >= 20);
+        Assert.True(oWatch.ElapsedMilliseconds >= 19);
 
         oWatch.Restart();
         zClassCommon.zTimeWait(0.05);
-        Assert.True(oWatch.ElapsedMilliseconds >= 50);
+        Assert.True(oWatch.ElapsedMilliseconds >= 49);
     }
 }

@@ -189,9 +189,9 @@ public class zClassSqlServerStandIn
                 zDone(w, (ushort)((oReader.RecordsAffected >= 0) ? 0x10 : 0), 0, Math.Max(oReader.RecordsAffected, 0));
             }
         }
-        catch (SqliteException e)
+        catch (Exception e)
         {
-            zError(w, e.SqliteErrorCode, e.Message);
+            zError(w, (e is SqliteException) ? ((SqliteException)e).SqliteErrorCode : 50000, e.Message);
             zDone(w, 0x02, 0, 0);
         }
     } // zBatch
@@ -218,9 +218,9 @@ public class zClassSqlServerStandIn
             }
             zDone(w, 0, 0, 0);
         }
-        catch (SqliteException e)
+        catch (Exception e)
         {
-            zError(w, e.SqliteErrorCode, e.Message);
+            zError(w, (e is SqliteException) ? ((SqliteException)e).SqliteErrorCode : 50000, e.Message);
             zDone(w, 0x02, 0, 0);
         }
     } // zTransaction
