@@ -191,8 +191,7 @@ public class zClassSqlServerStandIn
         }
         catch (Exception e)
         {
-            zError(w, (e is SqliteException) ? ((SqliteException)e).SqliteErrorCode : 50000, e.Message);
-            zDone(w, 0x02, 0, 0);
+            zError(w, e);
         }
     } // zBatch
 
@@ -220,8 +219,7 @@ public class zClassSqlServerStandIn
         }
         catch (Exception e)
         {
-            zError(w, (e is SqliteException) ? ((SqliteException)e).SqliteErrorCode : 50000, e.Message);
-            zDone(w, 0x02, 0, 0);
+            zError(w, e);
         }
     } // zTransaction
 
@@ -285,8 +283,11 @@ public class zClassSqlServerStandIn
         w.Write(lRows);
     } // zDone
 
-    private static void zError(BinaryWriter w, int iNumber, string sMessage)
+    // ERROR (numero SQLite, o 50000) e il DONE che lo chiude
+    private static void zError(BinaryWriter w, Exception e)
     {
+        string sMessage = e.Message;
+        int iNumber = (e is SqliteException) ? ((SqliteException)e).SqliteErrorCode : 50000;
         byte[] aMessage = Encoding.Unicode.GetBytes(sMessage);
 
         w.Write(TOKEN_ERROR);
@@ -299,6 +300,7 @@ public class zClassSqlServerStandIn
         zBVarChar(w, SERVER_NAME);
         w.Write((byte)0);
         w.Write(1);
+        zDone(w, 0x02, 0, 0);
     } // zError
 
     private static void zEnvChange(BinaryWriter w, byte iType, string sNew, string sOld)
