@@ -1,14 +1,18 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using Xunit;
 
 // J14-J15: zClassCommon
 public class zClassCommonTests
 {
     [Fact]
-    public void zDecimalSeparator_IsTheInvariantOne()
+    public void zDecimalSeparator_IsTheCurrentCultureOne()
     {
-        Assert.Equal(".", zClassCommon.zDecimalSeparator());
+        CultureInfo oCulture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("it-IT");
+        Assert.Equal(",", zClassCommon.zDecimalSeparator());
+        CultureInfo.CurrentCulture = oCulture;
     }
 
     [Fact]

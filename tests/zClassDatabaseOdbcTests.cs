@@ -37,7 +37,8 @@ public class zClassDatabaseOdbcTests : IDisposable
     public void zCommands_ReturnWhatTheSqlComputes()
     {
         Assert.Equal(2, _Db.zExecuteSQLCommand("Insert Into <TH>zt_items Values (1, <SD>alpha<SD>), (2, <SD>beta<SD>)"));
-        Assert.Equal(0, _Db.zExecuteSQLCommand("Insert Into <TH>zt_items Values (3, 'gamma')", false));
+        Assert.Equal(1, _Db.zExecuteSQLCommand("Insert Into <TH>zt_items Values (3, 'gamma')", false));
+        Assert.Throws<OdbcException>(() => _Db.zExecuteSQLCommand("Insert Into <TH>zt_none Values (4)", false));
         Assert.Equal("1", _Db.zSQLReturn("Select Count(*) From <TH>zt_items Where name Like <SD>al<WM><SD>"));
 
         DataTable dtItems = _Db.zDataTable("Select id, name From <TH>zt_items Order By id");

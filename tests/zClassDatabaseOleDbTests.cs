@@ -38,7 +38,7 @@ public class zClassDatabaseOleDbTests : IDisposable
     public void zCommands_ReturnWhatTheSqlComputes()
     {
         Assert.Equal(2, _Db.zExecuteSQLCommand("Insert Into zt_items Values (1, <SD>alpha<SD>), (2, <SD>beta<SD>)"));
-        Assert.Equal(0, _Db.zExecuteSQLCommand("Insert Into zt_items Values (3, 'gamma')", false));
+        Assert.Equal(1, _Db.zExecuteSQLCommand("Insert Into zt_items Values (3, 'gamma')", false));
         Assert.Equal("3", _Db.zSQLReturn("Select Count(*) From zt_items"));
 
         DataTable dtItems = _Db.zDataTable("Select id, name From zt_items Order By id");

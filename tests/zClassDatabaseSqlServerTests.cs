@@ -70,7 +70,7 @@ public class zClassDatabaseSqlServerTests : IDisposable
         _Db.zCommitTransaction(oTransaction);
 
         oTransaction = _Db.zConnectionSql().BeginTransaction();
-        _Db.zExecuteSQLCommand(oTransaction, "Insert Into zt_items Values (2, 'dropped')");
+        Assert.Equal(1, _Db.zExecuteSQLCommand(oTransaction, "Insert Into zt_items Values (2, 'dropped')", false));
         using (DbDataReader oReader = _Db.zDataReader(oTransaction, "Select Count(*) From zt_items"))
         {
             Assert.True(oReader.Read());

@@ -9,6 +9,8 @@ public class zClassDatabaseTests
     {
         zClassCustomException e = Assert.Throws<zClassCustomException>(() => new zClassDatabase("  ", zClassDatabase.zDatabaseTypes.MySQL, zClassDatabase.zDatabaseTypes.MySQL));
         Assert.Equal("Invalid or empty connection string", e.Message);
+        zClassDatabase oOracle = new zClassDatabase("x", zClassDatabase.zDatabaseTypes.Oracle, zClassDatabase.zDatabaseTypes.Oracle);
+        Assert.Throws<zClassCustomException>(() => oOracle.zManageConnection(zClassDatabase.zConnectionOperations.Open));
     }
 
     [Fact]

@@ -305,7 +305,7 @@ public class zClassDatabase
             else
             {
                 if (_DatabaseTypologyConnection == zDatabaseTypes.Oracle)
-                    _GenericDatabaseConnection = null;
+                    throw new zClassCustomException("Oracle connection not supported");
                 else
                 {
                     if (_DatabaseTypologyConnection == zDatabaseTypes.MSAccess)
@@ -353,7 +353,7 @@ public class zClassDatabase
             if (bSync)
                 iRetValue = oCommand.ExecuteNonQuery();
             else
-                oCommand.ExecuteNonQueryAsync();
+                iRetValue = oCommand.ExecuteNonQueryAsync().GetAwaiter().GetResult();
         }
 
         return iRetValue;
@@ -368,7 +368,7 @@ public class zClassDatabase
             if (bSync)
                 iRetValue = oCommand.ExecuteNonQuery();
             else
-                oCommand.ExecuteNonQueryAsync();
+                iRetValue = oCommand.ExecuteNonQueryAsync().GetAwaiter().GetResult();
         }
 
         return iRetValue;
@@ -383,7 +383,7 @@ public class zClassDatabase
             if (bSync)
                 iRetValue = oCommand.ExecuteNonQuery();
             else
-                oCommand.ExecuteNonQueryAsync();
+                iRetValue = oCommand.ExecuteNonQueryAsync().GetAwaiter().GetResult();
         }
 
         return iRetValue;
@@ -398,7 +398,7 @@ public class zClassDatabase
             if (bSync)
                 iRetValue = oCommand.ExecuteNonQuery();
             else
-                oCommand.ExecuteNonQueryAsync();
+                iRetValue = oCommand.ExecuteNonQueryAsync().GetAwaiter().GetResult();
         }
 
         return iRetValue;

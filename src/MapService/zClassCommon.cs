@@ -16,8 +16,8 @@ internal static class zClassCommon
     // recupera il separatore dei decimali
     public static string zDecimalSeparator()
     {
-        NumberFormatInfo nfi = new CultureInfo("").NumberFormat;
-        string sRoundingSeparator = nfi.CurrencyDecimalSeparator;
+        NumberFormatInfo nfi = CultureInfo.CurrentCulture.NumberFormat;
+        string sRoundingSeparator = nfi.NumberDecimalSeparator;
         nfi = null;
         return sRoundingSeparator;
     }  // zDecimalSeparator
