@@ -239,7 +239,7 @@ public class zClassApplication
             if (sApplicationToken.Length == 0)
             {
                 // se anche lo specifico attributo dell'istanza per questo scopo non è impostato, calcolo io il mutex...
-                string sAppGuidType = ((System.Runtime.InteropServices.GuidAttribute)Assembly.GetExecutingAssembly().GetCustomAttributes(typeof(System.Runtime.InteropServices.GuidAttribute), false).GetValue(0)).Value.ToString();
+                string sAppGuidType = ((System.Runtime.InteropServices.GuidAttribute)Assembly.GetExecutingAssembly().GetCustomAttributes(typeof(System.Runtime.InteropServices.GuidAttribute), false).GetValue(0)).Value;
                 sApplicationToken = string.Format("Global\\{{{0}}}", sAppGuidType);
             }
         }

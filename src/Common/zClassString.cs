@@ -336,7 +336,7 @@ public static class zClassString
             i = 0;
             while (i < iMax)
             {
-                c = (int)sEMail.Substring(i, 1)[0];
+                c = sEMail.Substring(i, 1)[0];
                 if ((c <= 32) || (c >= 128))
                 {
                     bRetValue = false;

@@ -244,7 +244,7 @@ public class zClassDatabase
 
             retValue = new SqlCommand(sSQL, (SqlConnection)_GenericDatabaseConnection);
             retValue.CommandTimeout = _CommandTimeout;
-            retValue.Transaction = (DbTransaction)oDBTransaction;
+            retValue.Transaction = oDBTransaction;
         }
         return retValue;
     }
@@ -261,7 +261,7 @@ public class zClassDatabase
 
             retValue = new OdbcCommand(sSQL, (OdbcConnection)_GenericDatabaseConnection);
             retValue.CommandTimeout = _CommandTimeout;
-            retValue.Transaction = (DbTransaction)oDBTransaction;
+            retValue.Transaction = oDBTransaction;
         }
         return retValue;
     }
@@ -278,7 +278,7 @@ public class zClassDatabase
 
             retValue = new OleDbCommand(sSQL, (OleDbConnection)_GenericDatabaseConnection);
             retValue.CommandTimeout = _CommandTimeout;
-            retValue.Transaction = (DbTransaction)oDBTransaction;
+            retValue.Transaction = oDBTransaction;
         }
         return retValue;
     }
