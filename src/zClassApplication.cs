@@ -227,7 +227,7 @@ public class zClassApplication
     // ----------
     public bool zApplicationCheckInstance(string sApplicationToken = "", bool bTakeApplicationToken = false)
     {
-        bool bAlreadyRun, bRetVal;
+        bool bAlreadyRun;
 
         // imposta il token da assegnare all'oggetto mutex sul SO
         sApplicationToken = sApplicationToken.Trim();
@@ -249,13 +249,12 @@ public class zClassApplication
 
         // verifica se una istanza di esecuzione è già attiva
         bAlreadyRun = !(_MyMutex.WaitOne(0, false));
-        bRetVal = bAlreadyRun;
 
         // imposta l'attributo dell'istanza col mutex appena creato, se il parametro richiesto è true
         if (bTakeApplicationToken == true)
             _ApplicationToken = sApplicationToken;
 
-        return bRetVal;
+        return bAlreadyRun;
     }  // zApplicationCheckInstance
 
     public static string zMessageDictionary(string sClassName, string sMessageIdentifier, string[] aParMessage = null, string sLanguage = "")

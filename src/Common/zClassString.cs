@@ -251,7 +251,6 @@ public static class zClassString
     {
         bool bRetValue = false;
         int iPos;
-        int iLen = sExpression.Length;
 
         iPos = sExpression.IndexOf("{!}");
         if (iPos < 0)
@@ -403,7 +402,7 @@ public static class zClassString
     /// <returns></returns>
     public static bool zIsNumeric(this string sExpression, zNumberTypes eType, bool bSignPlusAllowed = false, bool bSignMinusAllowed = false, bool bLiteralNotationAllowed = false, bool bDecimalSeparatorAllowed = true)
     {
-        int iDot, iSep, iCommaPoint;
+        int iDot, iSep;
         bool bRetValue = false;
         short sTest;
         int iTest;
@@ -475,7 +474,6 @@ public static class zClassString
     /// <returns></returns>
     public static Int16 zValShort(this string sExpression)
     {
-        bool bOk;
         Int16 iRetValue = 0;
 
         sExpression = sExpression.Trim();
@@ -485,7 +483,7 @@ public static class zClassString
             string sSeparator = zClassCommon.zDecimalSeparator();
             if ((sSeparator != ".") && (sSeparator != ","))
                 sExpression = sExpression.Replace(sSeparator, ".");
-            bOk = Int16.TryParse(sExpression, NumberStyles.Any, CultureInfo.InvariantCulture, out iRetValue);
+            Int16.TryParse(sExpression, NumberStyles.Any, CultureInfo.InvariantCulture, out iRetValue);
         }
         return iRetValue;
     }
@@ -497,7 +495,6 @@ public static class zClassString
     /// <returns></returns>
     public static int zValInt(this string sExpression)
     {
-        bool bOk;
         int iRetValue = 0;
 
         sExpression = sExpression.Trim();
@@ -507,7 +504,7 @@ public static class zClassString
             string sSeparator = zClassCommon.zDecimalSeparator();
             if ((sSeparator != ".") && (sSeparator != ","))
                 sExpression = sExpression.Replace(sSeparator, ".");
-            bOk = Int32.TryParse(sExpression, NumberStyles.Any, CultureInfo.InvariantCulture, out iRetValue);
+            Int32.TryParse(sExpression, NumberStyles.Any, CultureInfo.InvariantCulture, out iRetValue);
         }
         return iRetValue;
     }
@@ -519,7 +516,6 @@ public static class zClassString
     /// <returns></returns>
     public static double zVal(this string sExpression)
     {
-        bool bOk;
         double dRetValue = 0;
 
         sExpression = sExpression.Trim();
@@ -529,7 +525,7 @@ public static class zClassString
             string sSeparator = zClassCommon.zDecimalSeparator();
             if ((sSeparator != ".") && (sSeparator != ","))
                 sExpression = sExpression.Replace(sSeparator, ".");
-            bOk = Double.TryParse(sExpression, NumberStyles.Any, CultureInfo.InvariantCulture, out dRetValue);
+            Double.TryParse(sExpression, NumberStyles.Any, CultureInfo.InvariantCulture, out dRetValue);
         }
         return dRetValue;
     }
