@@ -68,7 +68,7 @@ internal static class zClassAPI
         StringBuilder retVal = new StringBuilder(255);
 
         // lettura INI da file
-        iRet = GetPrivateProfileString(sSection, sName, sDefault, retVal, 255, sIniFileName);
+        iRet = GetPrivateProfileString(sSection, sName, sDefault, retVal, retVal.Capacity, sIniFileName);
         if (iRet != 0)
             sRet = retVal.ToString(0, iRet);
         else
