@@ -17,9 +17,9 @@ internal static class zClassCommon
     public static string zDecimalSeparator()
     {
         NumberFormatInfo nfi = CultureInfo.CurrentCulture.NumberFormat;
-        string sRoundingSeparator = nfi.NumberDecimalSeparator;
+        string sDecimalSeparator = nfi.NumberDecimalSeparator;
         nfi = null;
-        return sRoundingSeparator;
+        return sDecimalSeparator;
     }  // zDecimalSeparator
 
     // cede momentaneamente il processo al sistema operativo per lasciarlo operare fino al suo timeout interno o fino all'evento specificato in millisecondi
