@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using Xunit;
 
-// J16-J17: zClassAPI sulle API di Windows (su Linux gli stand-in di stubs/WinApi)
+// zClassAPI sulle API di Windows (su Linux gli stand-in di stubs/WinApi)
 public class zClassAPITests : IDisposable
 {
     private string _Ini = Path.GetTempFileName();

@@ -5,7 +5,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using Xunit;
 
-// J18-J21: zClassApplication
+// zClassApplication
 public class zClassApplicationTests
 {
     // tiene il mutex in un altro thread mentre gira zAction

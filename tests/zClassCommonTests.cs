@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.Globalization;
 using Xunit;
 
-// J14-J15: zClassCommon
+// zClassCommon
 public class zClassCommonTests
 {
     [Fact]

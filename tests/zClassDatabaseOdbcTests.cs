@@ -4,7 +4,7 @@ using System.Data.Common;
 using System.Data.Odbc;
 using Xunit;
 
-// J24-J26 con zDatabaseTypes.MySQL, via ODBC su MariaDB (tests/run crea il database e l'utente)
+// zClassDatabase con zDatabaseTypes.MySQL, via ODBC su MariaDB (tests/run crea il database e l'utente)
 public class zClassDatabaseOdbcTests : IDisposable
 {
     public static readonly string sConnection = Environment.GetEnvironmentVariable("ZCLASSES_ODBC")

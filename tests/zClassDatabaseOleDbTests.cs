@@ -5,7 +5,7 @@ using System.Data.Common;
 using System.Data.OleDb;
 using Xunit;
 
-// J24-J26 con zDatabaseTypes.MSAccess, sullo stand-in di OleDb (stubs/OleDb) e un file fatto qui
+// zClassDatabase con zDatabaseTypes.MSAccess, sullo stand-in di OleDb (stubs/OleDb) e un file fatto qui
 public class zClassDatabaseOleDbTests : IDisposable
 {
     private string _File = Path.GetTempFileName();

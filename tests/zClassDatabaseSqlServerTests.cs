@@ -5,7 +5,7 @@ using System.Data.Common;
 using System.Data.SqlClient;
 using Xunit;
 
-// J24-J27 con zDatabaseTypes.MSSQLServer, sullo stand-in di SQL Server (stubs/SqlServer) avviato qui
+// zClassDatabase con zDatabaseTypes.MSSQLServer, sullo stand-in di SQL Server (stubs/SqlServer) avviato qui
 public class zClassDatabaseSqlServerTests : IDisposable
 {
     private string _File = Path.GetTempFileName();

@@ -1,7 +1,7 @@
 using System;
 using Xunit;
 
-// J22-J23: l'eccezione della libreria e le impostazioni di zClassDatabase
+// l'eccezione della libreria e le impostazioni di zClassDatabase
 public class zClassDatabaseTests
 {
     [Fact]

@@ -1,7 +1,7 @@
 using System;
 using Xunit;
 
-// J1-J13: le estensioni di zClassString
+// le estensioni di zClassString
 public class zClassStringTests
 {
     [Fact]
